@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows;
+using System.Xml;
+
+namespace ClearOrderController
+{
+    internal class Program
+    {
+        private const string applicationCompanyName = "Seiko_Epson_Corporation";
+
+        private const string applicationUserConfig = "user.config";
+
+        private static void Main(string[] args)
+        {
+            string orderControllerSettingsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), applicationCompanyName);
+
+            if (!Directory.Exists(orderControllerSettingsPath))
+            { 
+                // Returning here shows no message at all.
+                return;
+            }
+
+            IEnumerable<string> subDirs = Directory.EnumerateDirectories(orderControllerSettingsPath);
+
+            int count = 0;
+
+            foreach (string subDir in subDirs)
+            {
+                // Only files under subfolders are searched; a user.config directly in the settings
+                // folder is never checked.
+                foreach (string @file in Directory.EnumerateFiles(subDir, applicationUserConfig, SearchOption.AllDirectories))
+                {
+                    if (!CheckXml(@file))
+                    {
+                        // Counted before deletion, so a failing Delete ends the program before any
+                        // message.
+                        count++;
+
+                        File.Delete(@file);
+                    }
+                }
+            }
+
+            string msg;
+
+            if (count > 0)
+            {
+                msg = $"{count} corrupt config file(s) removed. Restarting Order Controller will rebuild them.";
+            }
+            else
+            {
+                msg = "No corrupt config files were found.";
+            }
+
+            MessageBox.Show(msg, "Status", MessageBoxButton.OK,  MessageBoxImage.Information);
+
+            return;
+        }
+
+        /// <summary>
+        /// Any exception, including one from opening the file rather than parsing it, returns
+        /// false, so the caller deletes that file.
+        /// </summary>
+        private static bool CheckXml(string @file)
+        {
+            try
+            {
+                using (XmlReader xmlReader = XmlReader.Create(@file))
+                {
+                    // Create does not parse, so malformed XML only surfaces here, while reading
+                    // through to the end.
+                    while (xmlReader.Read())
+                    {
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+    }
+}
