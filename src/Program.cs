@@ -60,8 +60,8 @@ namespace ClearOrderController
         }
 
         /// <summary>
-        /// Any exception, including one from opening the file rather than parsing it, returns
-        /// false, so the caller deletes that file.
+        /// Malformed XML returns false, so the caller deletes that file; a file that cannot be
+        /// opened, e.g. locked or access denied, is not known to be corrupt and returns true.
         /// </summary>
         private static bool CheckXml(string @file)
         {
@@ -76,9 +76,13 @@ namespace ClearOrderController
                     }
                 }
             }
-            catch (Exception)
+            catch (XmlException)
             {
                 return false;
+            }
+            catch (Exception)
+            {
+                return true;
             }
             return true;
         }

@@ -15,7 +15,7 @@ namespace ClearOrderController.Tests
         }
 
         [Fact]
-        public void KeepsWellFormedAndRejectsTruncatedOrUnopenableFiles()
+        public void KeepsWellFormedOrLockedAndRejectsTruncatedFiles()
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
@@ -29,7 +29,10 @@ namespace ClearOrderController.Tests
                 File.WriteAllText(truncated, "<?xml version=\"1.0\"?><configuration><userSett");
                 Assert.False(CheckXml(truncated));
 
-                Assert.False(CheckXml(Path.Combine(dir, "missing", "user.config")));
+                using (new FileStream(good, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    Assert.True(CheckXml(good));
+                }
             }
             finally
             {
