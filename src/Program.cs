@@ -26,6 +26,8 @@ namespace ClearOrderController
 
             int count = 0;
 
+            int failed = 0;
+
             foreach (string subDir in subDirs)
             {
                 // Only files under subfolders are searched; a user.config directly in the settings
@@ -34,18 +36,29 @@ namespace ClearOrderController
                 {
                     if (!CheckXml(@file))
                     {
-                        // Counted before deletion, so a failing Delete ends the program before any
-                        // message.
-                        count++;
+                        // A file that cannot be deleted, e.g. locked or read-only, is counted apart
+                        // and the search goes on.
+                        try
+                        {
+                            File.Delete(@file);
 
-                        File.Delete(@file);
+                            count++;
+                        }
+                        catch (Exception)
+                        {
+                            failed++;
+                        }
                     }
                 }
             }
 
             string msg;
 
-            if (count > 0)
+            if (failed > 0)
+            {
+                msg = $"{count} corrupt config file(s) removed, {failed} could not be removed.";
+            }
+            else if (count > 0)
             {
                 msg = $"{count} corrupt config file(s) removed. Restarting Order Controller will rebuild them.";
             }
