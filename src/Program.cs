@@ -32,15 +32,15 @@ namespace ClearOrderController
             {
                 // Only files under subfolders are searched; a user.config directly in the settings
                 // folder is never checked.
-                foreach (string @file in Directory.EnumerateFiles(subDir, applicationUserConfig, SearchOption.AllDirectories))
+                foreach (string file in Directory.EnumerateFiles(subDir, applicationUserConfig, SearchOption.AllDirectories))
                 {
-                    if (!CheckXml(@file))
+                    if (!CheckXml(file))
                     {
                         // A file that cannot be deleted, e.g. locked or read-only, is counted apart
                         // and the search goes on.
                         try
                         {
-                            File.Delete(@file);
+                            File.Delete(file);
 
                             count++;
                         }
@@ -76,11 +76,11 @@ namespace ClearOrderController
         /// Malformed XML returns false, so the caller deletes that file; a file that cannot be
         /// opened, e.g. locked or access denied, is not known to be corrupt and returns true.
         /// </summary>
-        private static bool CheckXml(string @file)
+        private static bool CheckXml(string file)
         {
             try
             {
-                using (XmlReader xmlReader = XmlReader.Create(@file))
+                using (XmlReader xmlReader = XmlReader.Create(file))
                 {
                     // Create does not parse, so malformed XML only surfaces here, while reading
                     // through to the end.

@@ -7,11 +7,11 @@ namespace ClearOrderController.Tests
 {
     public class CheckXmlTests
     {
-        private static bool CheckXml(string @file)
+        private static bool CheckXml(string file)
         {
             Type program = Type.GetType("ClearOrderController.Program, ClearOrderController", true);
             MethodInfo checkXml = program.GetMethod("CheckXml", BindingFlags.NonPublic | BindingFlags.Static);
-            return (bool)checkXml.Invoke(null, new object[] { @file });
+            return (bool)checkXml.Invoke(null, new object[] { file });
         }
 
         [Fact]
